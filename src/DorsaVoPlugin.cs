@@ -1009,16 +1009,16 @@ namespace DorsaVo
                 // Each call appends to the skin array, so this call order is the array order. It
                 // differs from the SkinDef numbering: SP10 is 1, DA 2, DE 3, DH 4, DL 5, DM 6, DRG
                 // 7, Monsoon 8, Lancer 9, Nova 10.
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10Skin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_MonsoonSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_LancerSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_NovaSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DASkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DESkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DHSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DLSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DMSkin(gunMesh, gunMaterial, bodyMesh);
-                AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DRGSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinSavannah.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10Skin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinMonsoon.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_MonsoonSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinLancer.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_LancerSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinNova.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_NovaSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinIvory.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DASkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinShift.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DESkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinVandal.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DHSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinImpact.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DLSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinCrane.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DMSkin(gunMesh, gunMaterial, bodyMesh);
+                if (enableSkinFocus.Value) AddCommandoBodyRisqueFemCommandoSkinDefinition_SP10_DRGSkin(gunMesh, gunMaterial, bodyMesh);
 
 
             HookEndpointManager.Remove(HotfixSkinDefAwake, (Action<Action<SkinDef>, SkinDef>)Nothing);
