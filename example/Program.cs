@@ -31,12 +31,13 @@ void Wear(SkinDef skin)
 {
     var renderers = model.GetComponentsInChildren<SkinnedMeshRenderer>(true);
     var baseRenderers = renderers.Where(renderer => renderer.transform.parent == model.transform).ToArray();
-    var before = string.Join("/", baseRenderers.Select(renderer => renderer.bones.Length).Distinct());
+    string BoneCount() => string.Join("/", baseRenderers.Select(renderer => renderer.bones.Length).Distinct());
+    var before = BoneCount();
     skin.Apply(model);
     Console.WriteLine($"Applied {language.GetString(skin.nameToken)}:");
     foreach (var i in new[] { 0, 3, 6 })
         Console.WriteLine($"  renderer {i}: mesh {renderers[i].sharedMesh.name}, material {renderers[i].sharedMaterial.name}");
-    Console.WriteLine($"  bones of the {baseRenderers.Length} base renderers: {before} before, {string.Join("/", baseRenderers.Select(renderer => renderer.bones.Length).Distinct())} after");
+    Console.WriteLine($"  bones of the {baseRenderers.Length} base renderers: {before} before, {BoneCount()} after");
     var dynamicBones = model.GetComponentsInChildren<DynamicBone>(true);
     foreach (var dynamicBone in dynamicBones) Console.WriteLine($"  DynamicBone with root bone {dynamicBone.m_Root.name} under {dynamicBone.m_Root.parent.name}");
     if (dynamicBones.Length == 0) Console.WriteLine("  no DynamicBone");
