@@ -167,7 +167,7 @@ namespace DorsaVo
 
             foreach (var modification in ModificationList)
             {
-                ApplyModification(modelObject, characterModel, modification, modifications);
+                ApplyModification(modelObject, characterModel, modification.Copy(), modifications);
             }
 
 
@@ -178,8 +178,7 @@ namespace DorsaVo
         /// Attaches one modification to a model. It instantiates the prefab and, for base-model
         /// modifications, splices the new bones into the body's skinned renderers. It then adds a
         /// DynamicBone with its colliders and registers the new renderers with the CharacterModel.
-        /// The created objects are written into the Modification itself, so each call replaces the
-        /// references from the previous call.
+        /// The created objects are written into the Modification, a copy made for this model.
         /// </summary>
         private static void ApplyModification(GameObject modelObject, CharacterModel characterModel, Modification modification, AppliedModifications modifications)
         {
@@ -518,7 +517,7 @@ namespace DorsaVo
                 }
             }
             // just to ensure every path is taken
-            return BoneList.Count -1;
+            return BoneList.Count;
         }
 
         /// <summary>
@@ -2250,8 +2249,8 @@ namespace DorsaVo
             // Removal related
             public GameObject instance;
             /// <summary>
-            /// One Modification object serves every model it is applied to. These fields are
-            /// overwritten by each ApplyModification call, so they refer to the latest application.
+            /// Each model gets its own copy of the Modification, so these fields refer to the objects
+            /// made for that model.
             /// </summary>
             public GameObject inst_armature;
             public DynamicBone inst_dynamicBone;
@@ -2280,6 +2279,8 @@ namespace DorsaVo
                 }
                 // instance variables end
             }
+
+            public Modification Copy() { return (Modification)MemberwiseClone(); }
         
         }
 

@@ -137,7 +137,9 @@ namespace DorsaVo.Tests
             var model = Game.AddSkins();
             var renderers = Game.BaseRenderers(model);
             var original = renderers.Select(renderer => renderer.bones).ToArray();
+            var other = Game.Model(StandInContent.CommandoBody());
             Game.Ours[1].Apply(model);
+            Game.Ours[1].Apply(other);
             var dynamicBones = model.GetComponentsInChildren<DynamicBone>(true);
             var added = dynamicBones.Select(bone => bone.gameObject).Concat<UnityEngine.Object>(dynamicBones).ToList();
 
@@ -147,6 +149,8 @@ namespace DorsaVo.Tests
             for (int i = 0; i < renderers.Length; i++) Assert.Equal(original[i], renderers[i].bones);
             Assert.All(added, obj => Assert.True(obj == null));
             Assert.Empty(model.GetComponentsInChildren<DynamicBone>(true));
+            // Another model wearing one of the skins keeps its own.
+            Assert.Equal(2, other.GetComponentsInChildren<DynamicBone>(true).Length);
             // The model is forgotten: wearing one of the skins again splices anew.
             Game.Ours[1].Apply(model);
             Assert.Equal(2, model.GetComponentsInChildren<DynamicBone>(true).Length);
