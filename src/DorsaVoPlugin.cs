@@ -182,11 +182,8 @@ namespace DorsaVo
         /// </summary>
         private static void ApplyModification(GameObject modelObject, CharacterModel characterModel, Modification modification, AppliedModifications modifications)
         {
-            string BodyDestination = modification.bodyname;
-            string originalParentName = modification.parentname;
-
             // link an attach point
-            var originalParent = RuneFoxMods.Utils.FindChildInTree(modelObject.transform, originalParentName);
+            var originalParent = RuneFoxMods.Utils.FindChildInTree(modelObject.transform, modification.parentname);
 
             GameObject modModel;
 
@@ -277,19 +274,19 @@ namespace DorsaVo
             // instance, so destroying the instance does not remove it. The list stored below is
             // what clearModification destroys. Both modifications built in AfterStart pass an
             // empty collider list.
-            foreach (var column in modification.dynamicBoneData.m_Colliders)
+            foreach (var colliderData in modification.dynamicBoneData.m_Colliders)
             {
                 // need to get the parent transform this component is attached to, then get the parents gameobject and addcomponent
-                Transform collider_parent_name = RuneFoxMods.Utils.FindChildInTree(modelObject.transform, column.m_parent_name);
-                var colliderGameObject = collider_parent_name.gameObject.AddComponent<DynamicBoneCollider>();
+                Transform colliderParent = RuneFoxMods.Utils.FindChildInTree(modelObject.transform, colliderData.m_parent_name);
+                var collider = colliderParent.gameObject.AddComponent<DynamicBoneCollider>();
                 
-                colliderGameObject.m_Direction = column.m_Direction;
-                colliderGameObject.m_Center = column.m_Center;
-                colliderGameObject.m_Bound = column.m_Bound;
-                colliderGameObject.m_Radius = column.m_Radius;
-                colliderGameObject.m_Height = column.m_Height;
+                collider.m_Direction = colliderData.m_Direction;
+                collider.m_Center = colliderData.m_Center;
+                collider.m_Bound = colliderData.m_Bound;
+                collider.m_Radius = colliderData.m_Radius;
+                collider.m_Height = colliderData.m_Height;
 
-                instanceColliders.Add(colliderGameObject);
+                instanceColliders.Add(collider);
 
             }
             modification.inst_DB_colliders = instanceColliders;
@@ -382,11 +379,11 @@ namespace DorsaVo
         {
             // added because this caused DynamicBoneColliders to be left behind
             
-            foreach (var column in modification.inst_DB_colliders)
+            foreach (var collider in modification.inst_DB_colliders)
             {
                 // The colliders live on model bones outside the instance, so each one is destroyed
                 // separately.
-                Destroy(column);
+                Destroy(collider);
             }
             
             if (modification.affectsbasemodel == true)
@@ -443,12 +440,12 @@ namespace DorsaVo
                 {
                     nextBone = targetBone.parent.GetChild(indexKeeper + 1);
                     
-                    var BonIndex = BoneList.FindIndex(new Predicate<Transform>(x => x == nextBone));
-                    if (BonIndex == -1)
+                    var nextBoneIndex = BoneList.FindIndex(x => x == nextBone);
+                    if (nextBoneIndex == -1)
                     {
                         FindBoneIndex(nextBone, BoneList);
                     }
-                    return BonIndex;
+                    return nextBoneIndex;
                 }
             }
         }
@@ -483,7 +480,7 @@ namespace DorsaVo
                 // If subject bone is the target bone (where we wish to append to) then we need to set the index keeper to i, which is the current index
                 if (SubjectBone == targetBone) { originalParentIndex = i; }
 
-                var SubjectsParent = SubjectBone.transform.parent;
+                var SubjectsParent = SubjectBone.parent;
 
                 // A direct child of the target bone is recorded as a match
                 if (SubjectsParent == targetBone) {
@@ -497,11 +494,9 @@ namespace DorsaVo
                     // A bone whose parent was not seen earlier in the list gets no entry, so its
                     // descendants get none either and can never end the walk. Parents must come
                     // before their children in BoneList for the marking to work.
-                    var VerifyContainsKey = relationships.ContainsKey(SubjectsParent);
-                    if (VerifyContainsKey == true)
+                    if (relationships.ContainsKey(SubjectsParent))
                     {
-                        var SubjectParentValue = relationships[SubjectsParent];
-                        if (SubjectParentValue == true)
+                        if (relationships[SubjectsParent])
                         {
                             relationships.Add(SubjectBone, true);
                         }
@@ -585,9 +580,9 @@ namespace DorsaVo
 
             for (int i = 0; i < obj.transform.childCount; i++)
             {
-                var cataluma = GetArmatureHelper(obj.transform.GetChild(i).gameObject);
+                var armature = GetArmatureHelper(obj.transform.GetChild(i).gameObject);
                 // Unity's bool conversion is false for null and for destroyed objects.
-                if(cataluma) return cataluma;
+                if(armature) return armature;
             }
 
             return null;
@@ -2381,14 +2376,14 @@ namespace DorsaVo
             public float m_Radius;
             public float m_Height;
 
-            public DynamicBoneColliderData(string parent_name, DynamicBoneCollider.Direction direction, Vector3 Center, DynamicBoneCollider.Bound bound, float radius, float heaight)
+            public DynamicBoneColliderData(string parent_name, DynamicBoneCollider.Direction direction, Vector3 Center, DynamicBoneCollider.Bound bound, float radius, float height)
             {
                 m_parent_name = parent_name;
                 m_Direction = direction;
                 m_Center = Center;
                 m_Bound = bound;
                 m_Radius = radius;
-                m_Height = heaight;
+                m_Height = height;
             }
         }
 
