@@ -209,8 +209,8 @@ namespace DorsaVo
                 // boneCount is set from this array's length, and clearModification removes that
                 // many entries.
                 var NewBoneArray = BoneArrayBuilder(modification.instance.transform);
-                // Insert position is right after the attach bone's subtree; see FindBoneIndex2.
-                var IndexKeeper = FindBoneIndex2(originalParent, oldBoneArray);
+                // Insert position is right after the attach bone's subtree; see FindBoneInsertIndex.
+                var IndexKeeper = FindBoneInsertIndex(originalParent, oldBoneArray);
 
 
                 // Example: with 41 bones, IndexKeeper 12 and 6 new bones, the list has 47 entries.
@@ -458,7 +458,7 @@ namespace DorsaVo
         /// of ROOT, ROOT is false and T is false with its index 1 recorded. T.a and T.a.b are true.
         /// S is false at index 4, and 4 &gt; 1, so 4 is returned.
         /// </summary>
-        private static int FindBoneIndex2(Transform targetBone, List<Transform> BoneList)
+        private static int FindBoneInsertIndex(Transform targetBone, List<Transform> BoneList)
         {
 
             Dictionary<Transform, bool> relationships = new Dictionary<Transform, bool>();
